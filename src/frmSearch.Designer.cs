@@ -1,0 +1,231 @@
+using System;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+namespace iSetupCom
+{
+    partial class frmSearch
+    {
+        private void wskSendCMD(string scmd)
+        {
+            int i = 0, cnt = 0;
+            System.Net.Sockets.UdpClient udpClt;
+            Byte[] sd;
+            int icnt;
+
+            System.Net.IPEndPoint epLocal;
+            string[] sBuf = new string[3];
+
+            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, 65535);
+           
+            sd = System.Text.Encoding.Default.GetBytes(scmd);
+            byte[] udpSd = new Byte[sd.Length + 1];
+            for (i = 0; i < udpSd.Length - 1; i++)
+            {
+                udpSd[i] = sd[i];
+            }
+            udpSd[udpSd.Length - 1] = Convert.ToByte(0);
+            udpClt = new System.Net.Sockets.UdpClient();
+            udpClt.EnableBroadcast = true;
+            try
+            {
+                udpClt.Send(sd, sd.Length, epLocal);
+
+                tUDP = new thdUDP_Rec();
+                tUDP.udpClt = udpClt;
+                tUDP.getData += new evtUDPgetData(recUDP);
+
+                thdSearchDev = new Thread(new ThreadStart(tUDP.ListenUDP));
+                thdSearchDev.Start();
+                icnt = tUDP.iCnt;
+                while (true)
+                {
+                    cnt++;
+                    System.Threading.Thread.Sleep(10);
+                    if (icnt == tUDP.iCnt) break;
+                    icnt = tUDP.iCnt;
+                    Application.DoEvents();
+                    if (cnt > 150) break;
+                }
+                udpClt.Close(); tUDP.Dispose();
+                thdSearchDev.Abort();
+            }
+            catch (Exception ex)
+            {
+            }
+
+              cnt = cnt;
+        }
+        private int wskSendCport(string scmd)
+        {
+            int i = 0, cnt = 0;
+            System.Net.Sockets.UdpClient udpClt;
+            Byte[] sd;
+            Byte[] rec;
+
+            System.Net.IPEndPoint epLocal;
+            string[] sSp = new string[1]; sSp[0] = "<HostPort>";
+            string[] sSp1 = new string[1]; sSp1[0] = "</HostPort>";
+            int npt = 0;
+            string[] sRec, sRec1;
+            string RecStr;
+            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, 65535);
+            int rnt;
+            sd = System.Text.Encoding.Default.GetBytes(scmd);
+
+            byte[] udpSd = new Byte[sd.Length + 1];
+            for (i = 0; i < udpSd.Length - 1; i++)
+            {
+                udpSd[i] = sd[i];
+            }
+
+            udpSd[udpSd.Length - 1] = Convert.ToByte(0);
+
+            udpClt = new System.Net.Sockets.UdpClient();
+            udpClt.EnableBroadcast = true;
+          
+            try
+            {
+                udpClt.Send(udpSd, udpSd.Length, epLocal);
+
+                udpClt.Client.ReceiveTimeout = 1000;
+                rec = udpClt.Receive(ref epLocal);
+                udpClt.Close();
+                RecStr = System.Text.Encoding.Default.GetString(rec);
+                sRec = RecStr.Split(sSp, StringSplitOptions.RemoveEmptyEntries);
+                sRec1 = sRec[1].Split(sSp1, StringSplitOptions.RemoveEmptyEntries);
+
+                npt = Convert.ToInt16(sRec1[0]);
+            }
+            catch (Exception ex)
+            {
+                npt = 0;
+            }
+            rnt = npt;
+            return rnt;
+        }
+
+        private void recUDP(string strS,int ix)
+        {
+            string[] s1, s2, s4, s5, s02;
+
+            char[] cSplt1 = new char[1];  cSplt1[0] = '\r';
+            char[] cSplt4 = new char[1]; cSplt4[0] = '/';
+            char[] cSplt3 = new char[1]; cSplt3[0] = ':';
+            char[] cSplt5 = new char[1]; cSplt5[0] = ' ';
+            string[] strSpltDump;
+            strSpltDump = strS.Split(cSplt5, StringSplitOptions.RemoveEmptyEntries);
+            if (strSpltDump.Length > 1) strS = strS;
+            if (strSpltDump[0] == "AX")
+            {
+
+                s1 = strS.Split(cSplt1, StringSplitOptions.RemoveEmptyEntries);
+                s2 = s1[0].Split(cSplt4, StringSplitOptions.RemoveEmptyEntries);
+                s02 = s2[0].Split(cSplt5, StringSplitOptions.RemoveEmptyEntries);
+
+                s4 = s1[1].Split(cSplt3, StringSplitOptions.RemoveEmptyEntries);
+                s5 = s1[2].Split(cSplt3, StringSplitOptions.RemoveEmptyEntries);
+                strS = strS;
+                stcDevMac[ix - 1].sMAC = s4[1];
+                stcDevMac[ix - 1].sIP = s2[1];
+                stcDevMac[ix - 1].sDev = s2[2];
+                stcDevMac[ix - 1].sModel = s5[1];
+                stcDevMac[ix - 1].sMac2 = s02[1];
+            }
+            if (strSpltDump[0] == "AG")
+            {
+                strS = strS;
+            }
+        }
+        private void recPort(string strS,int ix)
+        {
+            string[] sSp = new string[1]; sSp[0] = "<HostPort>";
+            string[] sSp1 = new string[1]; sSp1[0] = "</HostPort>";
+
+                int ePort;
+                string[] sRec,sRec1;
+                sRec = strS.Split(sSp, StringSplitOptions.RemoveEmptyEntries);
+                sRec1 = sRec[1].Split(sSp1, StringSplitOptions.RemoveEmptyEntries);
+                 ePort = Convert.ToInt16(sRec1[0]);
+        }
+        #region Windows Form Designer generated code
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmSearch));
+            System.Windows.Forms.DataGridViewCellStyle dataGridViewCellStyle1 = new System.Windows.Forms.DataGridViewCellStyle();
+            this.btnSearch = new System.Windows.Forms.Button();
+            this.DataGridView1 = new System.Windows.Forms.DataGridView();
+            this.btnSave = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this.DataGridView1)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // btnSearch
+            // 
+            this.btnSearch.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("btnSearch.BackgroundImage")));
+            this.btnSearch.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.btnSearch.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnSearch.Font = new System.Drawing.Font("新細明體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
+            this.btnSearch.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+            this.btnSearch.Location = new System.Drawing.Point(24, 1);
+            this.btnSearch.Name = "btnSearch";
+            this.btnSearch.Size = new System.Drawing.Size(159, 58);
+            this.btnSearch.TabIndex = 0;
+            this.btnSearch.Text = "Search Device";
+            this.btnSearch.UseVisualStyleBackColor = true;
+            this.btnSearch.MouseMove += new System.Windows.Forms.MouseEventHandler(this.btnSearch_MouseMove);
+            this.btnSearch.Click += new System.EventHandler(this.btnSearch_Click);
+            // 
+            // DataGridView1
+            // 
+            this.DataGridView1.AllowUserToAddRows = false;
+            this.DataGridView1.AllowUserToDeleteRows = false;
+            dataGridViewCellStyle1.Font = new System.Drawing.Font("新細明體", 13.8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
+            this.DataGridView1.AlternatingRowsDefaultCellStyle = dataGridViewCellStyle1;
+            this.DataGridView1.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.DataGridView1.Location = new System.Drawing.Point(13, 64);
+            this.DataGridView1.Name = "DataGridView1";
+            this.DataGridView1.RowHeadersVisible = false;
+            this.DataGridView1.RowTemplate.Height = 24;
+            this.DataGridView1.Size = new System.Drawing.Size(525, 506);
+            this.DataGridView1.TabIndex = 1;
+            // 
+            // btnSave
+            // 
+            this.btnSave.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("btnSave.BackgroundImage")));
+            this.btnSave.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.btnSave.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnSave.Font = new System.Drawing.Font("新細明體", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(136)));
+            this.btnSave.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(192)))));
+            this.btnSave.Location = new System.Drawing.Point(363, 1);
+            this.btnSave.Name = "btnSave";
+            this.btnSave.Size = new System.Drawing.Size(159, 58);
+            this.btnSave.TabIndex = 2;
+            this.btnSave.Text = "Save Setting";
+            this.btnSave.UseVisualStyleBackColor = true;
+            this.btnSave.MouseMove += new System.Windows.Forms.MouseEventHandler(this.btnSave_MouseMove);
+            this.btnSave.Click += new System.EventHandler(this.btnSave_Click);
+            // 
+            // frmSearch
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.BackColor = System.Drawing.Color.White;
+            this.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.ClientSize = new System.Drawing.Size(550, 582);
+            this.ControlBox = false;
+            this.Controls.Add(this.btnSave);
+            this.Controls.Add(this.DataGridView1);
+            this.Controls.Add(this.btnSearch);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            this.Name = "frmSearch";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.Text = "frmSearch";
+            this.Load += new System.EventHandler(this.frmSearch_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.DataGridView1)).EndInit();
+            this.ResumeLayout(false);
+
+        }
+        #endregion
+    }
+}
