@@ -10,11 +10,6 @@ namespace iSetupCom
 
 	public class frmMain : Form
 	{
-		public delegate void evtExit();
-		public delegate void evtMinWin();
-		public delegate void evtMove(int value0, int value1);
-		public delegate void evtHideWin();
-		public delegate void evtShowWin();
 		private IContainer components = null;
 		private Button btnMin;
 		private Button btnClose;

@@ -16,7 +16,7 @@ namespace iSetupCom
             System.Net.IPEndPoint epLocal;
             string[] sBuf = new string[3];
 
-            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, 65535);
+            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["SearchAddress"]), 65535);
            
             sd = System.Text.Encoding.Default.GetBytes(scmd);
             byte[] udpSd = new Byte[sd.Length + 1];
@@ -41,7 +41,7 @@ namespace iSetupCom
                 while (true)
                 {
                     cnt++;
-                    System.Threading.Thread.Sleep(10);
+                    System.Threading.Thread.Sleep(100);
                     if (icnt == tUDP.iCnt) break;
                     icnt = tUDP.iCnt;
                     Application.DoEvents();
@@ -69,7 +69,7 @@ namespace iSetupCom
             int npt = 0;
             string[] sRec, sRec1;
             string RecStr;
-            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Broadcast, 65535);
+            epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["SearchAddress"]), 65535);
             int rnt;
             sd = System.Text.Encoding.Default.GetBytes(scmd);
 
