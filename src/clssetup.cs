@@ -708,7 +708,6 @@ namespace iSetupCom
 				// connections.
 				sendSocket.Bind(ClientIP);
 				sendSocket.Listen(50);
-				sendSocket.ReceiveTimeout = 500;
 
 				while (true)
 				{

@@ -244,6 +244,9 @@ namespace iSetupCom
 		/// </summary>
 		private void Form1_Load(object sender, EventArgs e)
 		{
+			// Mono raises Load again each time the window is re-created (as MdiParent and
+			// ShowInTaskbar do), so the panels are made on the first Load only.
+			if (this.fView != null) return;
 			this.Width = 550;
 			this.Height = 160;
 			this.Visible = true;
