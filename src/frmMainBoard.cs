@@ -86,12 +86,12 @@ namespace iSetupCom
 			this.Top += y;
 		}
 		/// <summary>
-		/// Clears ShowInTaskbar as well, so the hidden board leaves no taskbar entry.
+		/// A hidden board leaves no taskbar entry. ShowInTaskbar is left as it is: changing it
+		/// re-creates the window, and Mono then shows the board again and scatters its children.
 		/// </summary>
 		private void fHide()
 		{
 			this.Visible = false;
-			this.ShowInTaskbar = false;
 		}
 		/// <summary>
 		/// Puts the main child back at the origin and stacks view, search and setup directly under

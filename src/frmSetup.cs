@@ -105,8 +105,9 @@ namespace iSetupCom
             DataGridView1.Rows.Clear();
             if (DataGridView1.Columns.Count == 0)
             {
-                foreach (string sCol in new string[] { "COM", "Baud Rate", "Data Bits", "Parity", "Stop Bits", "IP Address", "Port", "Protocol", "Mode", "Status" })
-                    DataGridView1.Columns.Add("", sCol);
+                string[] sCol = { "COM", "Baud Rate", "Data Bits", "Parity", "Stop Bits", "IP Address", "Port", "Protocol", "Mode", "Status" };
+                int[] iWidth = { 48, 52, 40, 48, 40, 90, 48, 48, 52, 52 };
+                for (int i = 0; i < sCol.Length; i++) DataGridView1.Columns[DataGridView1.Columns.Add("", sCol[i])].Width = iWidth[i];
             }
             conn.ConnectionString = strConn;
             try

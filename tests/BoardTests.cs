@@ -75,7 +75,7 @@ namespace iSetupCom.Tests
                 frmMain main = Start(board);
                 List<string> said = Ui.Answer("OK", () => Ui.Click(main, "lblMnuHelp"));
                 Assert.Contains(Ui.Get<Label>(main, "label1").Text, said);
-                Assert.Contains("Version " + Application.ProductVersion, said);
+                Assert.Contains("Version " + typeof(frmMain).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion, said);
                 Assert.False(main.fAbout.Visible);
                 Assert.True(board.Visible);
                 Assert.True(main.fView.Visible);
