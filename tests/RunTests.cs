@@ -36,11 +36,19 @@ namespace iSetupCom.Tests
             return got.ToString();
         }
 
-        private static SerialPort UserEnd()
+        /// <summary>Bytes written to the user's end come out at the peer, and back.</summary>
+        private static void RelayBothWays(Socket net)
         {
-            SerialPort com = new SerialPort("COM3", 19200) { ReadTimeout = 5000 };
-            com.Open();
-            return com;
+            using (net)
+            using (SerialPort com = new SerialPort("COM3", 19200) { ReadTimeout = 5000 })
+            {
+                com.Open();
+                net.ReceiveTimeout = 5000;
+                com.Write("from-com");
+                Assert.Equal("from-com", Read(b => net.Receive(b), 8));
+                net.Send(Encoding.ASCII.GetBytes("from-net"));
+                Assert.Equal("from-net", Read(b => com.Read(b, 0, b.Length), 8));
+            }
         }
 
         [Fact]
@@ -56,15 +64,7 @@ namespace iSetupCom.Tests
                     frmMain main = Bridge(ui, board, "Client", ((IPEndPoint)peer.LocalEndpoint).Port);
                     objComNet bridge = main.fView.Controls.OfType<objComNet>().Single();
                     Assert.True(Lamp(bridge, "picCOM", Color.Green) && Lamp(bridge, "picNET", Color.Green));
-                    using (Socket net = peer.AcceptSocket())
-                    using (SerialPort com = UserEnd())
-                    {
-                        net.ReceiveTimeout = 5000;
-                        com.Write("from-com");
-                        Assert.Equal("from-com", Read(b => net.Receive(b), 8));
-                        net.Send(Encoding.ASCII.GetBytes("from-net"));
-                        Assert.Equal("from-net", Read(b => com.Read(b, 0, b.Length), 8));
-                    }
+                    RelayBothWays(peer.AcceptSocket());
                     board.Dispose();
                 });
                 peer.Stop();
@@ -84,15 +84,7 @@ namespace iSetupCom.Tests
                 TcpClient client = new TcpClient();
                 Assert.True(Ui.Until(() => { try { client.Connect(IPAddress.Loopback, port); return true; } catch (SocketException) { return false; } }));
                 Assert.True(Ui.Until(() => bridge.tTC.tSP[0] != null && bridge.tTC.tSP[0].bonRun));
-                using (Socket net = client.Client)
-                using (SerialPort com = UserEnd())
-                {
-                    net.ReceiveTimeout = 5000;
-                    com.Write("from-com");
-                    Assert.Equal("from-com", Read(b => net.Receive(b), 8));
-                    net.Send(Encoding.ASCII.GetBytes("from-net"));
-                    Assert.Equal("from-net", Read(b => com.Read(b, 0, b.Length), 8));
-                }
+                RelayBothWays(client.Client);
                 board.Dispose();
             });
         }
