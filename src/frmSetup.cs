@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 
 using System.Data.OleDb;
@@ -13,21 +12,11 @@ namespace iSetupCom
     {
         private DataGridView DataGridView1;
         private Button btnSave;
-        private System.ComponentModel.Container components = null;
 
         string strConn;
         public frmSetup()
         {
             InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && components != null)
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code
