@@ -41,8 +41,8 @@ namespace iSetupCom
 			}
 		}
 		/// <summary>
-		/// Blocking receive loop with no exit. Every exception is swallowed and the receive is
-		/// retried.
+		/// Blocking receive loop. It ends once the client is closed (Exit or Dispose); any other
+		/// exception is swallowed and the receive is retried.
 		/// </summary>
 		public void ListenUDP()
 		{
@@ -69,6 +69,10 @@ namespace iSetupCom
 					if (getData != null)
 						getData(rev,iCnt);
 					Thread.Sleep(5);
+				}
+				catch(ObjectDisposedException)
+				{
+					break;
 				}
 				catch(System.Exception)
 				{
@@ -365,9 +369,10 @@ namespace iSetupCom
 				}
 				catch(Exception)
 				{
-					// After an error, waits 100 ms and tries again for as long as bonRun stays
-					// true.
+					// A receive error (a reset connection, say) ends the connection as a close
+					// does: the slot is freed and the matching sockSendData thread stops.
 					iLen =0;
+					bonRun = false;
 					Thread.Sleep(100);
 				}
 			}
@@ -553,8 +558,9 @@ namespace iSetupCom
 		public void sendTcpServ_Proc()
 		{
 			// Fan-out loop. Each pending command is copied into every running client handler's
-			// queue, then marked sent and reported with status 2.
-			while (true)
+			// queue, then marked sent and reported with status 2. Ends once Exit or exitTCP sets
+			// iExit.
+			while (this.iExit != 1)
 			{
 				try
 				{
@@ -597,7 +603,8 @@ namespace iSetupCom
 			Exception MError = null;;
 			// Sends only while connected. On a send error it clears bonConnect so TcpClient_Proc
 			// reconnects. The failed slot stays pending and is sent again after reconnecting.
-			while (true)
+			// Ends once Exit or exitTCP sets iExit.
+			while (this.iExit != 1)
 			{
 				if (this.bonConnect == true)
 				{
@@ -712,7 +719,7 @@ namespace iSetupCom
 				while (true)
 				{
 					// Accept blocks until a client arrives. If all 50 handlers are running, the
-					// new socket is left without a handler.
+					// new socket is closed.
 					SocketForClient = sendSocket.Accept();
 					// create a new Process class by index 
 					//add client to tSP[50]
@@ -746,6 +753,7 @@ namespace iSetupCom
 							break;
 						}//
 					}//
+					if (i == 50) SocketForClient.Close();
 					Thread.Sleep(1);
 				}//while(true)
 			}

@@ -292,6 +292,7 @@ namespace iSetupCom
 		{
 			this.fAbout = new frmAbout();
 			this.fAbout.ShowDialog();
+			this.fAbout.Dispose();
 		}
 
 		private void comToTCPToolStripMenuItem_Click(object sender, EventArgs e)
@@ -497,6 +498,7 @@ namespace iSetupCom
 			this.fAbout = new frmAbout();
 			this.fAbout.TopMost = true;
 			this.fAbout.ShowDialog();
+			this.fAbout.Dispose();
 		}
 
 		private void frmMain_Deactivate(object sender, EventArgs e)

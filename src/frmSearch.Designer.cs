@@ -52,6 +52,8 @@ namespace iSetupCom
             }
             catch (Exception ex)
             {
+                udpClt.Close();
+                MessageBox.Show(ex.Message);
             }
 
               cnt = cnt;
@@ -95,10 +97,11 @@ namespace iSetupCom
                 sRec = RecStr.Split(sSp, StringSplitOptions.RemoveEmptyEntries);
                 sRec1 = sRec[1].Split(sSp1, StringSplitOptions.RemoveEmptyEntries);
 
-                npt = Convert.ToInt16(sRec1[0]);
+                npt = Convert.ToUInt16(sRec1[0]);
             }
             catch (Exception ex)
             {
+                udpClt.Close();
                 npt = 0;
             }
             rnt = npt;

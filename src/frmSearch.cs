@@ -130,7 +130,9 @@ namespace iSetupCom
                         }
                         else
                         {
+                            // No stored row: no stored port either, not the previous device's.
                             strCom = "";
+                            strNp = null;
                         }
                         dr.Close();
 
@@ -252,6 +254,7 @@ namespace iSetupCom
             catch (OleDbException e1x)
             {
                 e1 = e1x;
+                conn.Close();
                 MessageBox.Show(e1.Message);
             }
 

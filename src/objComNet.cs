@@ -235,9 +235,10 @@ namespace iSetupCom
                 // the control is shown.
                 tCm.setComProty(sComName, sBaudRate, sLength, sParity, sSB);
                 thdCom = new System.Threading.Thread(tCm.comProc);
+                // comRecData hands serial data to tTC, so it exists before the serial worker runs.
+                tTC = new thdNetProc();
 
                 thdCom.Start();
-                tTC = new thdNetProc();
                 tTC.TcpMsg += new evtComData(comDataEvt);
                 tTC.TcpRecData += new evtRecTcpData(TcpRecData);
                 tTC.TcpStatus += new evtComStatus(TcpStusEvt);
@@ -284,8 +285,8 @@ namespace iSetupCom
         {
            
             // Status codes set by the worker callbacks: 0 is shown black, 1 green and 2 blue. A 2
-            // is drawn for one tick and then reset to 1, so the indicator flashes blue for about
-            // one 50 ms tick.
+            // is drawn for one tick and then reset to 1 (unless a worker set another status in
+            // between), so the indicator flashes blue for about one 50 ms tick.
             switch (iComStatus)
             {
                 case 0:
@@ -296,7 +297,7 @@ namespace iSetupCom
                     break;
                 case 2:
                     picCOM.BackColor = Color.Blue;
-                    iComStatus = 1;
+                    Interlocked.CompareExchange(ref iComStatus, 1, 2);
                     break;
             }
             switch (iTcpStatus)
@@ -309,7 +310,7 @@ namespace iSetupCom
                     break;
                 case 2:
                     picNET.BackColor = Color.Blue;
-                    iTcpStatus = 1;
+                    Interlocked.CompareExchange(ref iTcpStatus, 1, 2);
                     break;
             }
             // Shows the latest message with a timestamp, then clears it. If several messages

@@ -197,7 +197,20 @@ namespace iSetupCom
                         if (OnComDataTrans != null) OnComDataTrans("Com Msg:" + ex.Message);
                     }
                     //受信
-                    iRecLen = spPort.BytesToRead;
+                    try
+                    {
+                        // A failed write above may have closed the port already.
+                        iRecLen = spPort.IsOpen ? spPort.BytesToRead : 0;
+                    }
+                    catch (System.IO.IOException e)
+                    {
+                        // The port failed (its device is gone, say): as after a failed write,
+                        // it is closed and the else branch below retries the open.
+                        if (OnComDataTrans != null) OnComDataTrans(e.Message);
+                        if (ComStus != null) ComStus(0);
+                        spPort.Close();
+                        iRecLen = 0;
+                    }
                     
                     if (iRecLen > 0)
                     {

@@ -91,12 +91,13 @@ namespace iSetupCom.Tests
         }
 
         /// <summary>A virtual COM pair: ./name for the user's end and ./nameX for the program's.</summary>
-        public void Pair(string name)
+        public Process Pair(string name)
         {
             Process p = Process.Start(new ProcessStartInfo("socat", "pty,link=" + name + ",raw,echo=0 pty,link=" + name + "X,raw,echo=0")
             { UseShellExecute = false, WorkingDirectory = Dir });
             socats.Add(p);
             Assert.True(Until(() => File.Exists(Path.Combine(Dir, name)) && File.Exists(Path.Combine(Dir, name + "X")), 5000));
+            return p;
         }
 
         public void Sql(string sql, params object[] values)

@@ -149,6 +149,42 @@ namespace iSetupCom.Tests
             Assert.Equal(StopBits.One, proc.spPort.StopBits);
         }
 
+        [Fact]
+        public void PortFailureClosesThePortAndTheWorkerGoesOn()
+        {
+            using (Ui ui = new Ui())
+            {
+                System.Diagnostics.Process pair = ui.Pair("COM3");
+                thdComProc proc = new thdComProc();
+                List<int> stus = new List<int>();
+                proc.ComStus += s => { stus.Add(s); if (s == 0) proc.iExit = 1; };
+                proc.setComProty("COM3", "19200", "8", "NONE", "1");
+                pair.Kill();
+                pair.WaitForExit();
+                proc.comProc();
+                Assert.Equal(new[] { 1, 0 }, stus);
+                Assert.False(proc.spPort.IsOpen);
+            }
+        }
+
+        [Fact]
+        public void NetworkLoopsEndOnExitTcpAndOnReceiveError()
+        {
+            thdNetProc net = new thdNetProc();
+            Thread client = new Thread(net.sendTcpClient_Proc) { IsBackground = true }, server = new Thread(net.sendTcpServ_Proc) { IsBackground = true };
+            client.Start();
+            server.Start();
+            net.exitTCP();
+            Assert.True(client.Join(3000) && server.Join(3000));
+            // A socket that was never connected: its Receive throws, as after a reset.
+            thdNetServerProc handler = new thdNetServerProc { sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) };
+            handler.setRunProperty(true);
+            Thread recv = new Thread(handler.sockProc) { IsBackground = true }, send = new Thread(handler.sockSendData) { IsBackground = true };
+            recv.Start();
+            send.Start();
+            Assert.True(recv.Join(3000) && send.Join(3000));
+        }
+
         private static void Ring(Action<byte[]> add, comData[] ring, Func<int> next)
         {
             for (byte i = 1; i <= 31; i++) add(new byte[] { i });

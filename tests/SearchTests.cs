@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using DS = DeviceServer.DeviceServer;
@@ -11,13 +13,15 @@ namespace iSetupCom.Tests
     public class SearchTests
     {
         private static readonly Random rnd = new Random();
-        // Ports stay below 32768: wskSendCport reads the device's port as an Int16.
         internal static int Port() { return rnd.Next(20000, 32000); }
 
-        /// <summary>Runs Search Device in the program's Search panel, with two devices served.</summary>
-        private static void Search(Ui ui, Action<frmMain, DataGridView> then)
+        /// <summary>
+        /// Runs Search Device in the program's Search panel, with two devices served; given
+        /// false, both devices report port 0.
+        /// </summary>
+        private static void Search(Ui ui, Action<frmMain, DataGridView> then, bool portsKnown = true)
         {
-            int p1 = Port(), p2 = p1 + 1;
+            int p1 = portsKnown ? Port() : 0, p2 = portsKnown ? p1 + 1 : 0;
             using (new DS(new[] { "00-11-22-33-44-55,127.0.0.1,DEV1,ModelA," + p1, "00-11-22-33-44-66,127.0.0.1,DEV2,ModelB," + p2 }))
                 ui.Run(() =>
                 {
@@ -27,7 +31,7 @@ namespace iSetupCom.Tests
                     Ui.Click(main.fSearch, "btnSearch");
                     DataGridView grid = Ui.Get<DataGridView>(main.fSearch, "DataGridView1");
                     Assert.Equal(2, grid.Rows.Count);
-                    Assert.Equal(p1.ToString(), grid.Rows[0].Cells[4].Value);
+                    if (portsKnown) Assert.Equal(p1.ToString(), grid.Rows[0].Cells[4].Value);
                     then(main, grid);
                     board.Dispose();
                 });
@@ -52,6 +56,31 @@ namespace iSetupCom.Tests
                     Assert.Equal("COM5", Cells(grid.Rows[1])[5]);
                 });
             }
+        }
+
+        [Fact]
+        public void PortReportedAsZeroFallsBackToTheDevicesOwnStoredPortOnly()
+        {
+            using (Ui ui = new Ui())
+            {
+                ui.Sql("Insert into DeviceParam Values('COM5','19200','8','NONE','1','127.0.0.1','4001','00-11-22-33-44-55','TCP','Client','Enable','','','DEV1','')");
+                Search(ui, (main, grid) =>
+                {
+                    Assert.Equal("4001", Cells(grid.Rows[0])[4]);
+                    Assert.Equal("", Cells(grid.Rows[1])[4]);
+                }, false);
+            }
+        }
+
+        [Fact]
+        public void ListenerEndsWhenItsClientIsClosed()
+        {
+            thdUDP_Rec rec = new thdUDP_Rec();
+            rec.udpClt.Client.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            Thread listen = new Thread(rec.ListenUDP) { IsBackground = true };
+            listen.Start();
+            rec.Dispose();
+            Assert.True(listen.Join(3000));
         }
 
         [Fact]
