@@ -14,7 +14,6 @@ namespace iSetupCom
             int icnt;
 
             System.Net.IPEndPoint epLocal;
-            string[] sBuf = new string[3];
 
             epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["SearchAddress"]), 65535);
            
@@ -24,7 +23,7 @@ namespace iSetupCom
             {
                 udpSd[i] = sd[i];
             }
-            udpSd[udpSd.Length - 1] = Convert.ToByte(0);
+            udpSd[udpSd.Length - 1] = 0;
             udpClt = new System.Net.Sockets.UdpClient();
             udpClt.EnableBroadcast = true;
             try
@@ -55,12 +54,10 @@ namespace iSetupCom
                 udpClt.Close();
                 MessageBox.Show(ex.Message);
             }
-
-              cnt = cnt;
         }
         private int wskSendCport(string scmd)
         {
-            int i = 0, cnt = 0;
+            int i = 0;
             System.Net.Sockets.UdpClient udpClt;
             Byte[] sd;
             Byte[] rec;
@@ -72,7 +69,6 @@ namespace iSetupCom
             string[] sRec, sRec1;
             string RecStr;
             epLocal = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["SearchAddress"]), 65535);
-            int rnt;
             sd = System.Text.Encoding.Default.GetBytes(scmd);
 
             byte[] udpSd = new Byte[sd.Length + 1];
@@ -81,7 +77,7 @@ namespace iSetupCom
                 udpSd[i] = sd[i];
             }
 
-            udpSd[udpSd.Length - 1] = Convert.ToByte(0);
+            udpSd[udpSd.Length - 1] = 0;
 
             udpClt = new System.Net.Sockets.UdpClient();
             udpClt.EnableBroadcast = true;
@@ -99,45 +95,38 @@ namespace iSetupCom
 
                 npt = Convert.ToUInt16(sRec1[0]);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 udpClt.Close();
                 npt = 0;
             }
-            rnt = npt;
-            return rnt;
+            return npt;
         }
 
         private void recUDP(string strS,int ix)
         {
-            string[] s1, s2, s4, s5, s02;
+            string[] sLines, sHead, sMacLine, sModelLine, sCmd;
 
-            char[] cSplt1 = new char[1];  cSplt1[0] = '\r';
-            char[] cSplt4 = new char[1]; cSplt4[0] = '/';
-            char[] cSplt3 = new char[1]; cSplt3[0] = ':';
-            char[] cSplt5 = new char[1]; cSplt5[0] = ' ';
-            string[] strSpltDump;
-            strSpltDump = strS.Split(cSplt5, StringSplitOptions.RemoveEmptyEntries);
-            if (strSpltDump.Length > 1) strS = strS;
-            if (strSpltDump[0] == "AX")
+            char[] cSpltCR = new char[1];  cSpltCR[0] = '\r';
+            char[] cSpltSlash = new char[1]; cSpltSlash[0] = '/';
+            char[] cSpltColon = new char[1]; cSpltColon[0] = ':';
+            char[] cSpltSpace = new char[1]; cSpltSpace[0] = ' ';
+            string[] sWords;
+            sWords = strS.Split(cSpltSpace, StringSplitOptions.RemoveEmptyEntries);
+            if (sWords[0] == "AX")
             {
 
-                s1 = strS.Split(cSplt1, StringSplitOptions.RemoveEmptyEntries);
-                s2 = s1[0].Split(cSplt4, StringSplitOptions.RemoveEmptyEntries);
-                s02 = s2[0].Split(cSplt5, StringSplitOptions.RemoveEmptyEntries);
+                sLines = strS.Split(cSpltCR, StringSplitOptions.RemoveEmptyEntries);
+                sHead = sLines[0].Split(cSpltSlash, StringSplitOptions.RemoveEmptyEntries);
+                sCmd = sHead[0].Split(cSpltSpace, StringSplitOptions.RemoveEmptyEntries);
 
-                s4 = s1[1].Split(cSplt3, StringSplitOptions.RemoveEmptyEntries);
-                s5 = s1[2].Split(cSplt3, StringSplitOptions.RemoveEmptyEntries);
-                strS = strS;
-                stcDevMac[ix - 1].sMAC = s4[1];
-                stcDevMac[ix - 1].sIP = s2[1];
-                stcDevMac[ix - 1].sDev = s2[2];
-                stcDevMac[ix - 1].sModel = s5[1];
-                stcDevMac[ix - 1].sMac2 = s02[1];
-            }
-            if (strSpltDump[0] == "AG")
-            {
-                strS = strS;
+                sMacLine = sLines[1].Split(cSpltColon, StringSplitOptions.RemoveEmptyEntries);
+                sModelLine = sLines[2].Split(cSpltColon, StringSplitOptions.RemoveEmptyEntries);
+                stcDevMac[ix - 1].sMAC = sMacLine[1];
+                stcDevMac[ix - 1].sIP = sHead[1];
+                stcDevMac[ix - 1].sDev = sHead[2];
+                stcDevMac[ix - 1].sModel = sModelLine[1];
+                stcDevMac[ix - 1].sMac2 = sCmd[1];
             }
         }
         private void recPort(string strS,int ix)

@@ -60,7 +60,7 @@ namespace iSetupCom
             string[] s = null;
             OleDbDataReader dr = null;
             OleDbConnection conn = null;
-            int azx;
+            int i;
             string strCom, strNp;
             OleDbCommand cmd = null;
 
@@ -76,17 +76,15 @@ namespace iSetupCom
             // An empty sMAC marks a free slot; recUDP fills slots by reply index, and the table
             // loop below shows only slots whose MAC is non-empty. Clearing all nMaxUDPRec slots
             // keeps devices from an earlier search out of the table.
-            for (azx = 0; azx < nMaxUDPRec; azx++)
+            for (i = 0; i < nMaxUDPRec; i++)
             {
-                stcDevMac[azx].sMAC = "";
+                stcDevMac[i].sMAC = "";
             }
             // wskSendCMD blocks this handler while pumping messages with Application.DoEvents, so
             // disabling the button stops a second click from starting a nested search.
             btnSearch.Enabled = false;
             wskSendCMD("X 99.130.83.99");
             btnSearch.Enabled = true;
-            sbyte wBeep;
-            wBeep = 0;
             s = new string[6];
 
             // If the settings database cannot be opened, the search still lists devices, with an
@@ -101,7 +99,7 @@ namespace iSetupCom
                 cmd.Connection = conn;
                 bOpenOK = true;
             }
-            catch (OleDbException ex)
+            catch (OleDbException)
             {
 
             }
@@ -181,7 +179,6 @@ namespace iSetupCom
             sql = null;
             OleDbDataReader dr = null;
 
-            OleDbException e1 = null;
             // With no listed devices there is nothing to save, so the database is not opened.
             if (DataGridView1.Rows.Count <= 0) return;
             conn = new OleDbConnection();
@@ -251,9 +248,8 @@ namespace iSetupCom
                 conn.Close();
                 MessageBox.Show("Save the settings have been completed.");
             }
-            catch (OleDbException e1x)
+            catch (OleDbException e1)
             {
-                e1 = e1x;
                 conn.Close();
                 MessageBox.Show(e1.Message);
             }
