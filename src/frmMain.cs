@@ -5,9 +5,6 @@ namespace iSetupCom
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	using System.Runtime.CompilerServices;
-	using Microsoft.VisualC;
-
 	public class frmMain : Form
 	{
 		private IContainer components = null;
@@ -88,104 +85,104 @@ namespace iSetupCom
 			base.SuspendLayout();
 			this.btnMin.BackgroundImage = (Image)manager.GetObject("btnMin.BackgroundImage");
 			this.btnMin.BackgroundImageLayout = ImageLayout.Stretch;
-			this.btnMin.Location = new Point(0x1ac, 13);
+			this.btnMin.Location = new Point(428, 13);
 			this.btnMin.Margin = new Padding(2);
 			this.btnMin.Name = "btnMin";
-			this.btnMin.Size = new Size(0x24, 0x22);
+			this.btnMin.Size = new Size(36, 34);
 			this.btnMin.TabIndex = 1;
 			this.btnMin.UseVisualStyleBackColor = true;
 			this.btnMin.MouseMove += new MouseEventHandler(this.btnMin_MouseMove);
 			this.btnMin.Click += new EventHandler(this.btnMin_Click);
 			this.btnClose.BackgroundImage = (Image)manager.GetObject("btnClose.BackgroundImage");
 			this.btnClose.BackgroundImageLayout = ImageLayout.Stretch;
-			this.btnClose.Location = new Point(0x1de, 13);
+			this.btnClose.Location = new Point(478, 13);
 			this.btnClose.Margin = new Padding(2);
 			this.btnClose.Name = "btnClose";
-			this.btnClose.Size = new Size(0x24, 0x22);
+			this.btnClose.Size = new Size(36, 34);
 			this.btnClose.TabIndex = 2;
 			this.btnClose.UseVisualStyleBackColor = true;
 			this.btnClose.MouseMove += new MouseEventHandler(this.btnClose_MouseMove);
 			this.btnClose.Click += new EventHandler(this.btnClose_Click);
 			this.label1.AutoSize = true;
 			this.label1.BackColor = Color.Transparent;
-			this.label1.Font = new Font("新細明體", 18f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.label1.Font = new Font("新細明體", 18f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.label1.ForeColor = Color.Black;
-			this.label1.Location = new Point(0x63, 20);
+			this.label1.Location = new Point(99, 20);
 			this.label1.Margin = new Padding(2, 0, 2, 0);
 			this.label1.Name = "label1";
-			this.label1.Size = new Size(0xf5, 0x18);
+			this.label1.Size = new Size(245, 24);
 			this.label1.TabIndex = 3;
 			this.label1.Text = "Calrivio VirtualCom";
 			this.label1.MouseMove += new MouseEventHandler(this.label1_MouseMove);
 			this.label1.Click += new EventHandler(this.label1_Click);
 			this.label1.MouseDown += new MouseEventHandler(this.label1_MouseDown);
 			this.lblMnuExit.BackColor = Color.Transparent;
-			this.lblMnuExit.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblMnuExit.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblMnuExit.ForeColor = Color.Blue;
-			this.lblMnuExit.Location = new Point(0x2f, 0x43);
+			this.lblMnuExit.Location = new Point(47, 67);
 			this.lblMnuExit.Margin = new Padding(2, 0, 2, 0);
 			this.lblMnuExit.Name = "lblMnuExit";
-			this.lblMnuExit.Size = new Size(0x56, 0x1f);
+			this.lblMnuExit.Size = new Size(86, 31);
 			this.lblMnuExit.TabIndex = 9;
 			this.lblMnuExit.Text = "Exit";
 			this.lblMnuExit.TextAlign = ContentAlignment.MiddleCenter;
 			this.lblMnuExit.MouseMove += new MouseEventHandler(this.lblMnuExit_MouseMove);
 			this.lblMnuExit.Click += new EventHandler(this.lblMnuExit_Click);
 			this.lblMnuSetup.BackColor = Color.Transparent;
-			this.lblMnuSetup.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblMnuSetup.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblMnuSetup.ForeColor = Color.Blue;
-			this.lblMnuSetup.Location = new Point(0x8d, 0x43);
+			this.lblMnuSetup.Location = new Point(141, 67);
 			this.lblMnuSetup.Margin = new Padding(2, 0, 2, 0);
 			this.lblMnuSetup.Name = "lblMnuSetup";
-			this.lblMnuSetup.Size = new Size(0x56, 0x1f);
+			this.lblMnuSetup.Size = new Size(86, 31);
 			this.lblMnuSetup.TabIndex = 10;
 			this.lblMnuSetup.Text = "Setup";
 			this.lblMnuSetup.TextAlign = ContentAlignment.MiddleCenter;
 			this.lblMnuSetup.MouseMove += new MouseEventHandler(this.lblMnuSetup_MouseMove);
 			this.lblMnuSetup.Click += new EventHandler(this.lblMnuSetup_Click);
 			this.lblMnuSearch.BackColor = Color.Transparent;
-			this.lblMnuSearch.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblMnuSearch.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblMnuSearch.ForeColor = Color.Blue;
-			this.lblMnuSearch.Location = new Point(0xea, 0x43);
+			this.lblMnuSearch.Location = new Point(234, 67);
 			this.lblMnuSearch.Margin = new Padding(2, 0, 2, 0);
 			this.lblMnuSearch.Name = "lblMnuSearch";
-			this.lblMnuSearch.Size = new Size(0x56, 0x1f);
+			this.lblMnuSearch.Size = new Size(86, 31);
 			this.lblMnuSearch.TabIndex = 11;
 			this.lblMnuSearch.Text = "Search";
 			this.lblMnuSearch.TextAlign = ContentAlignment.MiddleCenter;
 			this.lblMnuSearch.MouseMove += new MouseEventHandler(this.lblMnuSearch_MouseMove);
 			this.lblMnuSearch.Click += new EventHandler(this.lblMnuSearch_Click);
 			this.lblMnuView.BackColor = Color.Transparent;
-			this.lblMnuView.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblMnuView.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblMnuView.ForeColor = Color.Blue;
-			this.lblMnuView.Location = new Point(0x146, 0x43);
+			this.lblMnuView.Location = new Point(326, 67);
 			this.lblMnuView.Margin = new Padding(2, 0, 2, 0);
 			this.lblMnuView.Name = "lblMnuView";
-			this.lblMnuView.Size = new Size(0x56, 0x1f);
+			this.lblMnuView.Size = new Size(86, 31);
 			this.lblMnuView.TabIndex = 12;
 			this.lblMnuView.Text = "Run";
 			this.lblMnuView.TextAlign = ContentAlignment.MiddleCenter;
 			this.lblMnuView.MouseMove += new MouseEventHandler(this.lblMnuView_MouseMove);
 			this.lblMnuView.Click += new EventHandler(this.lblMnuView_Click);
 			this.lblMnuHelp.BackColor = Color.Transparent;
-			this.lblMnuHelp.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblMnuHelp.Font = new Font("新細明體", 13.8f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblMnuHelp.ForeColor = Color.Blue;
-			this.lblMnuHelp.Location = new Point(0x1a3, 0x43);
+			this.lblMnuHelp.Location = new Point(419, 67);
 			this.lblMnuHelp.Margin = new Padding(2, 0, 2, 0);
 			this.lblMnuHelp.Name = "lblMnuHelp";
-			this.lblMnuHelp.Size = new Size(0x56, 0x1f);
+			this.lblMnuHelp.Size = new Size(86, 31);
 			this.lblMnuHelp.TabIndex = 13;
 			this.lblMnuHelp.Text = "Help";
 			this.lblMnuHelp.TextAlign = ContentAlignment.MiddleCenter;
 			this.lblMnuHelp.MouseMove += new MouseEventHandler(this.lblMnuHelp_MouseMove);
 			this.lblMnuHelp.Click += new EventHandler(this.lblMnuHelp_Click);
 			this.lblTitle.BackColor = Color.Transparent;
-			this.lblTitle.Font = new Font("新細明體", 18f, FontStyle.Bold, GraphicsUnit.Point, 0x88);
+			this.lblTitle.Font = new Font("新細明體", 18f, FontStyle.Bold, GraphicsUnit.Point, 136);
 			this.lblTitle.ForeColor = Color.Black;
-			this.lblTitle.Location = new Point(0x7f, 108);
+			this.lblTitle.Location = new Point(127, 108);
 			this.lblTitle.Margin = new Padding(2, 0, 2, 0);
 			this.lblTitle.Name = "lblTitle";
-			this.lblTitle.Size = new Size(0x12b, 40);
+			this.lblTitle.Size = new Size(299, 40);
 			this.lblTitle.TabIndex = 14;
 			this.lblTitle.Text = "Setup Com";
 			this.lblTitle.TextAlign = ContentAlignment.MiddleCenter;
@@ -198,9 +195,9 @@ namespace iSetupCom
 			ToolStripItem[] itemArray = new ToolStripItem[] { this.iSetupComToolStripMenuItem };
 			this.contextMenuStrip1.Items.AddRange(itemArray);
 			this.contextMenuStrip1.Name = "contextMenuStrip1";
-			this.contextMenuStrip1.Size = new Size(0x9e, 0x30);
+			this.contextMenuStrip1.Size = new Size(158, 48);
 			this.iSetupComToolStripMenuItem.Name = "iSetupComToolStripMenuItem";
-			this.iSetupComToolStripMenuItem.Size = new Size(0x9d, 0x16);
+			this.iSetupComToolStripMenuItem.Size = new Size(157, 22);
 			this.iSetupComToolStripMenuItem.Text = "Show iVirtualCom";
 			this.iSetupComToolStripMenuItem.Click += new EventHandler(this.iSetupComToolStripMenuItem_Click);
 			this.AutoScaleDimensions = new SizeF(6f, 12f);
@@ -226,12 +223,12 @@ namespace iSetupCom
 			base.StyleChanged += new EventHandler(this.frmMain_StyleChanged);
 			base.MinimumSizeChanged += new EventHandler(this.frmMain_MinimumSizeChanged);
 			base.Deactivate += new EventHandler(this.frmMain_Deactivate);
-			base.Load += new EventHandler(this.Form1_Load);
+			base.Load += new EventHandler(this.frmMain_Load);
 			base.Activated += new EventHandler(this.frmMain_Activated);
 			base.Click += new EventHandler(this.frmMain_Click);
-			base.MouseDown += new MouseEventHandler(this.Form1_MouseDown);
-			base.MouseMove += new MouseEventHandler(this.Form1_MouseMove);
-			base.LocationChanged += new EventHandler(this.Form1_LocationChanged);
+			base.MouseDown += new MouseEventHandler(this.frmMain_MouseDown);
+			base.MouseMove += new MouseEventHandler(this.frmMain_MouseMove);
+			base.LocationChanged += new EventHandler(this.frmMain_LocationChanged);
 			base.ResizeEnd += new EventHandler(this.frmMain_ResizeEnd);
 			this.contextMenuStrip1.ResumeLayout(false);
 			base.ResumeLayout(false);
@@ -242,7 +239,7 @@ namespace iSetupCom
 		/// Sizes the title bar and creates all three panels. Only the run panel is shown, docked
 		/// under this form, matching iWinStatus 3.
 		/// </summary>
-		private void Form1_Load(object sender, EventArgs e)
+		private void frmMain_Load(object sender, EventArgs e)
 		{
 			// Mono raises Load again each time the window is re-created (as MdiParent and
 			// ShowInTaskbar do), so the panels are made on the first Load only.
@@ -278,8 +275,7 @@ namespace iSetupCom
 
 		private void viewVToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (this.bonSetup == flag)
+			if (this.bonSetup)
 			{
 				this.bonSetup = false;
 				this.fView.InitView();
@@ -305,12 +301,11 @@ namespace iSetupCom
 
 		private void searchDeviceToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (this.fView.Visible == flag)
+			if (this.fView.Visible)
 			{
 				this.fView.Visible = false;
 			}
-			if (this.fSetup.Visible == flag)
+			if (this.fSetup.Visible)
 			{
 				this.fSetup.Visible = false;
 			}
@@ -342,7 +337,7 @@ namespace iSetupCom
 			this.notifyIcon1.Visible = true;
 		}
 
-		private void Form1_MouseMove(object sender, MouseEventArgs e)
+		private void frmMain_MouseMove(object sender, MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Left)
 			{
@@ -353,7 +348,7 @@ namespace iSetupCom
 			}
 		}
 
-		private void Form1_MouseDown(object sender, MouseEventArgs e)
+		private void frmMain_MouseDown(object sender, MouseEventArgs e)
 		{
 			// The press point must be recorded before any drag move, or the first offset is taken
 			// from a stale point.
@@ -406,7 +401,7 @@ namespace iSetupCom
 			}
 		}
 
-		private void Form1_LocationChanged(object sender, EventArgs e)
+		private void frmMain_LocationChanged(object sender, EventArgs e)
 		{
 			this.LocateChang();
 		}
@@ -477,10 +472,9 @@ namespace iSetupCom
 
 		private void lblMnuView_Click(object sender, EventArgs e)
 		{
-			bool flag = true;
 			this.lblTitle.Text = "Run";
 			// InitView runs only after setup was entered, never on repeated Run clicks.
-			if (this.bonSetup == flag)
+			if (this.bonSetup)
 			{
 				this.bonSetup = false;
 				this.fView.InitView();
@@ -649,8 +643,7 @@ namespace iSetupCom
 		/// </summary>
 		private void frmMain_MinimumSizeChanged(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (this.Visible == flag)
+			if (this.Visible)
 			{
 				switch (this.iWinStatus)
 				{
@@ -671,8 +664,7 @@ namespace iSetupCom
 
 		private void frmMain_ResizeEnd(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (this.Visible == flag)
+			if (this.Visible)
 			{
 				switch (this.iWinStatus)
 				{
@@ -693,8 +685,7 @@ namespace iSetupCom
 
 		private void frmMain_Click(object sender, EventArgs e)
 		{
-			bool flag = true;
-			if (this.Visible == flag)
+			if (this.Visible)
 			{
 				switch (this.iWinStatus)
 				{
@@ -764,11 +755,7 @@ namespace iSetupCom
 		{
 			if (this.components != null)
 			{
-				IDisposable disposable = this.components;
-				if (disposable != null)
-				{
-					disposable.Dispose();
-				}
+				this.components.Dispose();
 			}
 		}
 
@@ -778,8 +765,7 @@ namespace iSetupCom
 		/// </summary>
 		protected void raise_evtMainExit()
 		{
-			evtExit evtExit = null;
-			evtExit = this.evtMainExit;
+			evtExit evtExit = this.evtMainExit;
 			if (evtExit != null)
 			{
 				evtExit.Invoke();
@@ -788,8 +774,7 @@ namespace iSetupCom
 
 		protected void raise_evtMainHide()
 		{
-			evtHideWin evtHideWin = null;
-			evtHideWin = this.evtMainHide;
+			evtHideWin evtHideWin = this.evtMainHide;
 			if (evtHideWin != null)
 			{
 				evtHideWin.Invoke();
@@ -798,28 +783,25 @@ namespace iSetupCom
 
 		protected void raise_evtMainMin()
 		{
-			evtMinWin evtMinWin = null;
-			evtMinWin = this.evtMainMin;
+			evtMinWin evtMinWin = this.evtMainMin;
 			if (evtMinWin != null)
 			{
 				evtMinWin.Invoke();
 			}
 		}
 
-		protected void raise_evtMainMove(int value0, int value1)
+		protected void raise_evtMainMove(int x, int y)
 		{
-			evtMove evtMove = null;
-			evtMove = this.evtMainMove;
+			evtMove evtMove = this.evtMainMove;
 			if (evtMove != null)
 			{
-				evtMove.Invoke(value0, value1);
+				evtMove.Invoke(x, y);
 			}
 		}
 
 		protected void raise_evtMainShow()
 		{
-			evtShowWin evtShowWin = null;
-			evtShowWin = this.evtMainShow;
+			evtShowWin evtShowWin = this.evtMainShow;
 			if (evtShowWin != null)
 			{
 				evtShowWin.Invoke();
