@@ -67,7 +67,7 @@ namespace iSetupCom
         /// Stops the workers in order: the serial handler and the network connection first, then
         /// the three threads, then the designer components.
         /// </summary>
-        private void hyd()
+        private void StopWorkers()
         {
             if (tCm != null)
                 tCm.Dispose();
@@ -317,9 +317,7 @@ namespace iSetupCom
             // arrive within one tick, only the last is shown.
             if (sComMessage != "")
             {
-                System.DateTime m;
-                m = System.DateTime.Now;
-                lblNote.Text = m + " " + sComMessage;
+                lblNote.Text = System.DateTime.Now + " " + sComMessage;
                  sComMessage = "";
             }
 
@@ -360,7 +358,7 @@ namespace iSetupCom
             {
                 try
                 {
-                    hyd();
+                    StopWorkers();
                 }
                 finally
                 {
