@@ -105,9 +105,6 @@ namespace iSetupCom
         /// </summary>
         public void setComProty(string ComName , string BaudRate , string Length , string Parity , string SB) 
         {
-            int iTmp;
-            System.IO.IOException e = null;
-
             //初期化
             spPort.PortName  = ComName + "X";
             spPort.BaudRate  = Convert.ToInt32(BaudRate);
@@ -117,8 +114,7 @@ namespace iSetupCom
             else if (Parity.Trim() == "EVEN") spPort.Parity = System.IO.Ports.Parity.Even;
             else if (Parity.Trim() == "NONE") spPort.Parity = System.IO.Ports.Parity.None;
             // Only 1 and 2 change StopBits; any other number leaves the port's current setting.
-            iTmp  = Convert.ToInt16(SB);
-            switch (iTmp)
+            switch (Convert.ToInt16(SB))
             {
                 case 1:
                     spPort.StopBits = System.IO.Ports.StopBits.One;
@@ -135,9 +131,8 @@ namespace iSetupCom
                 // received.
                 if (ComStus != null) ComStus(1);
             }
-            catch (System.IO.IOException ce)
+            catch (System.IO.IOException e)
             {
-                e = ce;
                 // Only IOException is caught; other failures from Open or from the conversions
                 // above go to the caller.
                 if (OnComDataTrans != null) OnComDataTrans(e.Message);
@@ -150,8 +145,7 @@ namespace iSetupCom
         public void comProc()
         {
             int            iCnt ;
-            byte[]         btyTMP1 = null;
-            Exception      ex     = null;
+            byte[]         btyRecData = null;
 
             while(true)
             {
@@ -193,8 +187,7 @@ namespace iSetupCom
                     }
                     catch (Exception e)
                     {
-                        ex = e;
-                        if (OnComDataTrans != null) OnComDataTrans("Com Msg:" + ex.Message);
+                        if (OnComDataTrans != null) OnComDataTrans("Com Msg:" + e.Message);
                     }
                     //受信
                     try
@@ -223,13 +216,13 @@ namespace iSetupCom
                             if (iCnt == iRecLen) break;
                             iRecLen = iCnt;
                         }
-                        btyTMP1 = new byte[iCnt];
+                        btyRecData = new byte[iCnt];
 
                         // Read may return fewer bytes than iCnt; its return value is not used, so
                         // the listener always receives an array of length iCnt.
-                        spPort.Read(btyTMP1, 0, iCnt);
+                        spPort.Read(btyRecData, 0, iCnt);
 
-                        if (RecComData != null) RecComData(btyTMP1);
+                        if (RecComData != null) RecComData(btyRecData);
 
                         if (ComStus != null) ComStus(2);                        
                     }                    
