@@ -15,9 +15,9 @@ using System.Security.Permissions;
 namespace iSetupCom
 {
 	/// <summary>
-	///NetMode
+	/// Receives the replies to a device search.
 	/// </summary>
-	#region "Class ComThread0"
+	#region "Class thdUDP_Rec"
 	public class  thdUDP_Rec:IDisposable
 	{		
 		public event evtUDPgetData getData;
@@ -95,11 +95,11 @@ namespace iSetupCom
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-	}//class ComThread : IDisposable
+	}//class thdUDP_Rec : IDisposable
 
 	#endregion
 
-	#region "Class clsComobject"
+	#region "Class clsNETobj"
 	public class clsNETobj:Component
 	{
 		public int iPort;
@@ -209,7 +209,7 @@ namespace iSetupCom
 	}//public class clsNETobj:Component
 	#endregion
 
-	#region "Class comdata"
+	#region "Class comData"
 	/// <summary>
 	/// One queued command. bonExec = 1 means waiting to be sent and 0 means already sent.
 	/// </summary>
@@ -219,7 +219,7 @@ namespace iSetupCom
 		public int bonExec;
 	}
 	#endregion
-	#region "Class ServerProc"
+	#region "Class thdNetServerProc"
 	/// <summary>
 	/// Handler for one accepted client. sockProc receives and sockSendData sends, each on its own
 	/// thread, and both stop once bonRun is false.
@@ -401,7 +401,7 @@ namespace iSetupCom
 	}
 	#endregion,类thdNetServerProc处理
 	//
-	#region "Class ComThread"
+	#region "Class thdNetProc"
 	public class thdNetProc:IDisposable
 	{
 		public comData[] stcSendData;
@@ -600,7 +600,6 @@ namespace iSetupCom
 		#region "Process TCP Client"
 		public void  sendTcpClient_Proc()
 		{
-			Exception MError = null;;
 			// Sends only while connected. On a send error it clears bonConnect so TcpClient_Proc
 			// reconnects. The failed slot stays pending and is sent again after reconnecting.
 			// Ends once Exit or exitTCP sets iExit.
@@ -626,9 +625,8 @@ namespace iSetupCom
 					}	
 					catch(System.Exception ex)
 					{
-						MError = ex;
 						if (TcpMsg != null)
-							TcpMsg(MError.Message);
+							TcpMsg(ex.Message);
 						bonConnect =false;
 					}
 				}//if
@@ -688,7 +686,7 @@ namespace iSetupCom
 				this.TcpStatus(2);			//状态update为2
 		}
 //======================================================
-		#region "Length TCP Proc"
+		#region "TCP Server Process"
 		//==================
 		// TCP conncetion
 		//
@@ -699,7 +697,6 @@ namespace iSetupCom
 			Thread thdS_tmp;
 			thdC_tmp =null;
 			thdS_tmp = null;
-			Exception MError =null;
 			try
 			{
 				if (strProto == "TCP")
@@ -761,9 +758,8 @@ namespace iSetupCom
 			{
 				// Any failure, at bind or later, ends the server loop. It reports status 0 and
 				// closes the listener.
-				MError = ex;
 				if (TcpMsg != null)
-					TcpMsg(MError.Message);
+					TcpMsg(ex.Message);
 				if (TcpStatus != null)
 					TcpStatus(0);
 				this.bonConnect = false;
@@ -773,16 +769,12 @@ namespace iSetupCom
 		}//TcpServ_Proc()
 		#endregion
 		//==========================================
-		#region "Process TCP Client"
+		#region "TCP Client Process"
 		public void TcpClient_Proc()
 		{
-			bool bon=true;
-
 			int iLen; //recv
 			byte[] revBytes =null;
 			byte[] btyData =null;
-			Exception MError =null;
-			Exception ex = null;
 			
 			revBytes = new byte[1024];
 			// Runs until Exit or exitTCP sets iExit to 1. A connection is only attempted while
@@ -790,7 +782,7 @@ namespace iSetupCom
 			while (this.iExit != 1 )
 			{
 				//1.Client
-				if((!this.bonConnect) && (this.PinIP(this.strServerIP) == bon))
+				if((!this.bonConnect) && this.PinIP(this.strServerIP))
 				{
 					//initialize the tcp endpoint
 					try
@@ -814,9 +806,8 @@ namespace iSetupCom
 					}
 					catch(System.Exception ex1)
 					{
-						MError = ex1;
 						if (TcpMsg != null)
-							TcpMsg(MError.Message);
+							TcpMsg(ex1.Message);
 						bonConnect =false;
 						if (TcpStatus != null)
 							TcpStatus(0);
@@ -857,13 +848,12 @@ namespace iSetupCom
 					{
 						// On a receive error the link is dropped and status 0 is reported. The
 						// next pass pings and reconnects.
-						ex = ex2;
 						this.bonConnect = false;
 						sendSocket.Close();
 						if (TcpStatus != null)
 							TcpStatus(0);
 						if (TcpMsg != null)
-							TcpMsg(ex.Message);
+							TcpMsg(ex2.Message);
 						Thread.Sleep(1);
 					}
 				}//address if
@@ -910,6 +900,6 @@ namespace iSetupCom
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-	}//class ComThread : IDisposable
+	}//class thdNetProc : IDisposable
 	#endregion
 }

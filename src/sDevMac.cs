@@ -2,7 +2,7 @@ using System.Net.Sockets;
 
 namespace iSetupCom
 {
-	#region "Class Dev_MAC"
+	#region "Class sDevMac"
 	/// <summary>
 	/// One discovered device entry; every field is kept as text.
 	/// </summary>
