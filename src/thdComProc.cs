@@ -4,7 +4,7 @@ using System.IO.Ports;
 /// <summary>
 /// COM データ送信デリゲート宣言
 /// </summary>
-public delegate void evtComData(string p0);
+public delegate void evtComData(string sData);
 /// <summary>
 /// COM 状態
 /// </summary>
